@@ -42,11 +42,7 @@ public class Label : MonoBehaviour
 
   protected virtual void SetText(string text)
   {
-    // Only Currency2 is formatted here; other formats show the text as given.
-    if (textFormat == TextFormat.Currency2)
-      SpriteFont.text = FormatText(TextUtils.ApplyDisplayMode(text, textDisplayMode), textFormat);
-    else 
-      SpriteFont.text = TextUtils.ApplyDisplayMode(text, textDisplayMode);
+    SpriteFont.text = FormatText(TextUtils.ApplyDisplayMode(text, textDisplayMode), textFormat);
 
     if (scaleToArea)
     {

@@ -76,7 +76,7 @@ namespace Garage
 						if(bodyworkGarage)
 							bodyworkGarage.color = GarageColorsList.Instance.GetColor(serializableParameters.currentColorID);
 						if(bodyworkGameplay)
-							bodyworkGameplay.color = defaultColor;
+							bodyworkGameplay.color = GarageColorsList.Instance.GetColor(serializableParameters.currentColorID);
 					}
 				}
 			}

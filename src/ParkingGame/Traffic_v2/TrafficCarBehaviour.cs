@@ -370,7 +370,7 @@ namespace ParkingGame.Traffic_v2
                                 tmpPoint = TrafficUtils.Bezier3(route[i].cachedGlobalPosition,
                                                                 route[i + 1].cachedGlobalPosition,
                                                                 route[i].cachedGlobalPosition + route[i + 1].curvePoint2,
-                                                                route[i + 1].position + route[i + 1].curvePoint1, value - i);
+                                                                route[i + 1].cachedGlobalPosition + route[i + 1].curvePoint1, value - i);
                                 break;
                             default:
                                 break;

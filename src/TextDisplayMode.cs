@@ -1,0 +1,7 @@
+/// How a label shows its letters.
+public enum TextDisplayMode
+{
+	Normal,
+	Lowercase,
+	Uppercase
+}
