@@ -37,7 +37,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Bounds bounds;
-		public bool enabled = true;
 	}
 
 	public class AudioClip : Object

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's global services the scripts read: Time, Screen, Random, Debug, LayerMask,
-// Shader, Application, the yield instructions and the script attributes.
+// Shader, Application, the end-of-frame yield and the script attributes.
 using System;
 using System.IO;
 
@@ -36,9 +36,8 @@ namespace UnityEngine
 	{
 		static System.Random random = new System.Random(0);
 
-		public static void InitState(int seed) { random = new System.Random(seed); }
-		public static float value { get { return (float)random.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (max - min) * value; }
+		internal static void InitState(int seed) { random = new System.Random(seed); }
+		public static float Range(float min, float max) { return min + (max - min) * (float)random.NextDouble(); }
 		/// <summary>The maximum is left out.</summary>
 		public static int Range(int min, int max) { return max > min ? random.Next(min, max) : min; }
 	}
@@ -47,7 +46,6 @@ namespace UnityEngine
 	{
 		public static void Log(object message, Object context = null) { Console.WriteLine(message); }
 		public static void LogWarning(object message, Object context = null) { Console.WriteLine("Warning: " + message); }
-		public static void LogError(object message, Object context = null) { Console.Error.WriteLine("Error: " + message); }
 	}
 
 	public struct LayerMask
@@ -63,7 +61,6 @@ namespace UnityEngine
 		public static void SetLayerName(int layer, string name) { names[layer] = name; }
 
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return names[layer] ?? ""; }
 
 		public static int GetMask(params string[] layerNames)
 		{
@@ -108,20 +105,11 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class SelectionBaseAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute

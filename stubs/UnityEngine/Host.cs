@@ -30,8 +30,7 @@ namespace UnityEngine
 				foreach (var mb in Running().ToArray())
 					if (mb.isActiveAndEnabled && !mb.destroyed)
 						Call(mb, message);
-			Resume(c => c.wait == null ? c.frame < Time.frameCount
-				: c.wait is WaitForSeconds w && Time.time - c.since >= w.seconds);
+			Resume(c => c.wait == null && c.frame < Time.frameCount);
 			foreach (var mb in Running().ToArray())
 				if (mb.isActiveAndEnabled && !mb.destroyed)
 					Call(mb, "LateUpdate");
@@ -161,7 +160,6 @@ namespace UnityEngine
 			{
 				c.wait = c.routine.Current;
 				c.frame = Time.frameCount;
-				c.since = Time.time;
 			}
 			else
 			{

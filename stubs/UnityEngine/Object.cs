@@ -107,22 +107,23 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		/// <summary>This object's and its children's, depth first, on active objects only.</summary>
+		public T[] GetComponentsInChildren<T>()
 		{
 			var found = new List<T>();
-			Collect(found, includeInactive);
+			Collect(found);
 			return found.ToArray();
 		}
 
-		void Collect<T>(List<T> found, bool includeInactive)
+		void Collect<T>(List<T> found)
 		{
-			if (!includeInactive && !activeInHierarchy)
+			if (!activeInHierarchy)
 				return;
 			found.AddRange(components.OfType<T>());
 			foreach (Transform child in transform)
-				child.gameObject.Collect(found, includeInactive);
+				child.gameObject.Collect(found);
 		}
 
 		public static GameObject Find(string name)
@@ -145,8 +146,8 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
 		public T GetComponentInParent<T>()
 		{
@@ -175,7 +176,6 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal object wait;
 		internal int frame;
-		internal float since;
 		internal bool done;
 	}
 

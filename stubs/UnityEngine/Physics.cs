@@ -8,32 +8,20 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		Vector3 bodyVelocity;
-		bool sleeping;
-
+		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public float drag;
-		public float mass = 1f;
 		public Vector3 centerOfMass;
 		public bool isKinematic;
 
 		/// <summary>Every force the body got, in order, for a host to read.</summary>
 		public readonly List<Vector3> AppliedForces = new List<Vector3>();
 
-		public Vector3 velocity { get { return bodyVelocity; } set { bodyVelocity = value; sleeping = false; } }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-		public void AddForce(Vector3 force) { AppliedForces.Add(force); sleeping = false; }
-		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
+		public void AddForceAtPosition(Vector3 force, Vector3 position) { AppliedForces.Add(force); }
 
-		public void Sleep()
-		{
-			bodyVelocity = angularVelocity = Vector3.zero;
-			sleeping = true;
-		}
-
-		public bool IsSleeping() { return sleeping; }
+		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
 	}
 
 	public class Collider : Component
@@ -58,7 +46,6 @@ namespace UnityEngine
 		public float motorTorque;
 		public float brakeTorque;
 		public float steerAngle;
-		public float radius = 0.5f;
 
 		public void GetWorldPose(out Vector3 pos, out Quaternion quat)
 		{
@@ -71,8 +58,6 @@ namespace UnityEngine
 	{
 		public Collision(Collider other) { collider = other; }
 		public Collider collider { get; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public struct RaycastHit
@@ -81,7 +66,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public Collider collider;
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public static class Physics
