@@ -133,7 +133,7 @@ static class Program
 		Console.WriteLine("camera: distance " + cam.distance + ", flare brightness " + flares.flares[0].brightness);
 
 		rampTrigger.SendMessage("OnTriggerEnter", car.GetComponent<Collider>());
-		Frames(150);
+		Frames(250);
 		Console.WriteLine("ramp camera: swung to yaw " + cam.yawAngle.ToString("F1") + ", pitch " + cam.pitchAngle.ToString("F1"));
 		rampTrigger.SendMessage("OnTriggerExit", car.GetComponent<Collider>());
 		Frames(300);
