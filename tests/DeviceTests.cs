@@ -16,15 +16,6 @@ public class DeviceTests : HostTest
 		return dp;
 	}
 
-	static T Build<T>(GameObject go, System.Action<T> setup) where T : Component
-	{
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
 	static void LoadScenery(ScenariesNames lit, string loaded)
 	{
 		Build<PlatformParkingManager>(new GameObject("manager"), m => m.enableCarLightsOnSceneries.Add(lit));

@@ -11,4 +11,15 @@ public abstract class HostTest
 	{
 		Host.Reset();
 	}
+
+	/// <summary>Adds a component to an inactive object, sets it up, then activates it, as a scene load does.</summary>
+	protected static T Build<T>(GameObject go, System.Action<T> setup = null) where T : Component
+	{
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		if (setup != null)
+			setup(c);
+		go.SetActive(true);
+		return c;
+	}
 }

@@ -10,16 +10,6 @@ public class LevelTests : HostTest
 	PlayerVehicle suv;
 	CarCameras cam;
 
-	static T Build<T>(GameObject go, System.Action<T> setup = null) where T : Component
-	{
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		if (setup != null)
-			setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
 	// A level playing the Suv, beside a Sedan, with crash handling and the car camera; frames runs first
 	// after the scene's objects are built, as a scene load does.
 	void Level(System.Action buildScene = null)
