@@ -123,6 +123,7 @@ public class RampCameraTrigger : MonoBehaviour {
 			triggered = true;
 
 			angle = Quaternion.Angle(transform.rotation, GameManager.Instance.Vehicle.transform.rotation);
+			StopCoroutine("FinishSlowly");
 			if (!animRun)
 				StartCoroutine("CamAnim");
 		}

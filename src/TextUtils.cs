@@ -15,16 +15,14 @@ public static class TextUtils
     public static string CurrencyFormater( string text ) {
         string[] textSeparatedByDot = text.Split ('.', ',');
 
-        if (textSeparatedByDot.Length < 3 && textSeparatedByDot.Length == 0) {
+        if (textSeparatedByDot.Length < 3 && textSeparatedByDot.Length != 0) {
             StringBuilder sb = new StringBuilder();
             string delimiter = ",";
 
-            for (int i = 0; i < textSeparatedByDot[0].Length; i+= 3) {
-                if(i > textSeparatedByDot[0].Length - 4) {
-                    sb.Append(textSeparatedByDot[0].Substring(i, textSeparatedByDot[0].Length - i));
-                }
-                else {
-                    sb.Append(textSeparatedByDot[0].Substring(i, 3));
+            // Groups of three are counted from the right, so the first group holds what is left.
+            for (int i = 0; i < textSeparatedByDot[0].Length; i++) {
+                sb.Append(textSeparatedByDot[0][i]);
+                if ((textSeparatedByDot[0].Length - 1 - i) % 3 == 0 && i < textSeparatedByDot[0].Length - 1) {
                     sb.Append(delimiter);
                 }
             }

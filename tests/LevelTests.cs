@@ -118,6 +118,11 @@ public class LevelTests : HostTest
 		Enter(ramp, suv.gameObject, 0);
 		RunUntil(() => cam.yawAngle < -30 && cam.pitchAngle > 30);
 		ramp.SendMessage("OnTriggerExit", suv.GetComponent<Collider>());
+		Host.Frame(0.1f);
+		Host.Frame(0.1f);
+		Enter(ramp, suv.gameObject, 0);
+		RunUntil(() => cam.yawAngle < -30 && cam.pitchAngle > 30);
+		ramp.SendMessage("OnTriggerExit", suv.GetComponent<Collider>());
 		RunUntil(() => Mathf.Round(cam.yawAngle) == 0 && Mathf.Round(cam.pitchAngle) == 20);
 
 		suv.transform.rotation = Quaternion.Euler(0, 180, 0);

@@ -74,6 +74,7 @@ public class MenuTests : HostTest
 		Assert.Equal("42", Label.FormatText("042", Label.TextFormat.Int));
 		Assert.Equal("3.14", Label.FormatText("3.14159", Label.TextFormat.Float));
 		Assert.Equal("1,234,567", Label.FormatText("1234567.89", Label.TextFormat.Currency2));
+		Assert.Equal("1,234,567", Label.FormatText("1234567.89", Label.TextFormat.Currency));
 		Assert.Equal("abc", Label.FormatText("abc", Label.TextFormat.Float));
 	}
 }

@@ -327,11 +327,11 @@ namespace ParkingGame.Traffic_v2
         public void InitAfterTimeRewind()
         {
             CarPosition = CarTransform.position;
+            _pathPositionDelta = 0f;
             if (Initialized)
             {
                 CalculateAheadPoint();
             }
-            _pathPositionDelta = 0f;
         }
 
         /// <summary>

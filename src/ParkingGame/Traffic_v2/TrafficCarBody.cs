@@ -45,6 +45,11 @@ namespace ParkingGame.Traffic_v2
 
         private void Update()
         {
+            // A car that crashes while already out of view starts its timer here.
+            if (!visible)
+            {
+                OnBecameInvisible();
+            }
             if (_car.Crashed && despawnAfterCrash && GameManager.Instance.ElapsedTime >= _invisibleStartTime + invisibleTime && !_saveTime)
             {
                 TrafficManager.Instance.DisableVehicle(_car, true);
