@@ -15,19 +15,9 @@ public static class TextUtils
     public static string CurrencyFormater( string text ) {
         string[] textSeparatedByDot = text.Split ('.', ',');
 
-        if (textSeparatedByDot.Length < 3 && textSeparatedByDot.Length != 0) {
-            StringBuilder sb = new StringBuilder();
-            string delimiter = ",";
-
-            // Groups of three are counted from the right, so the first group holds what is left.
-            for (int i = 0; i < textSeparatedByDot[0].Length; i++) {
-                sb.Append(textSeparatedByDot[0][i]);
-                if ((textSeparatedByDot[0].Length - 1 - i) % 3 == 0 && i < textSeparatedByDot[0].Length - 1) {
-                    sb.Append(delimiter);
-                }
-            }
-
-            return sb.ToString();
+        // Text with at most one separator is grouped as CurrencyFormater2 does; more is left as given.
+        if (textSeparatedByDot.Length < 3) {
+            return CurrencyFormater2(text);
         }
 
         return text;
