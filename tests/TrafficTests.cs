@@ -114,7 +114,6 @@ public class TrafficTests : HostTest
 		return car;
 	}
 
-	// Issue 7, job 1
 	[Fact]
 	public void Manager_StartsCarsOnTheirRoutes_GivesHorns_AndTakesCarsOff()
 	{
@@ -129,7 +128,6 @@ public class TrafficTests : HostTest
 		Assert.False(car.gameObject.activeSelf);
 	}
 
-	// Issue 7, job 2
 	[Fact]
 	public void Car_TakesPoints_Steers_SetsTorques_AndSlowsBeforeATurn()
 	{
@@ -177,7 +175,6 @@ public class TrafficTests : HostTest
 		}
 	}
 
-	// Issue 7, job 3
 	[Fact]
 	public void Crossroad_StopsTheCarOnRed_LetsItOnWhenGreen_UntilTheNextGroup()
 	{
@@ -258,7 +255,6 @@ public class TrafficTests : HostTest
 		Assert.Equal(Direction.Left, car.CarTurnDirection);
 	}
 
-	// Issue 7, job 4
 	[Fact]
 	public void DeadEnd_StoppedCarOffScreenForASecond_IsTakenOffTheRoad()
 	{
@@ -276,7 +272,6 @@ public class TrafficTests : HostTest
 		Assert.False(car.Initialized);
 	}
 
-	// Issue 7, job 5
 	[Fact]
 	public void TriggeredStart_WaitsForThePlayerVehicleToEnterTheStartTrigger()
 	{
@@ -291,7 +286,6 @@ public class TrafficTests : HostTest
 		Assert.Equal(car.motorTorque, car.wheelColliders[0].motorTorque);
 	}
 
-	// Issue 8, job 1
 	[Fact]
 	public void Obstacles_SetTheTargetSpeed_AndThePlayerIsHonkedAtOncePerTimeBetweenHorn()
 	{
@@ -326,7 +320,6 @@ public class TrafficTests : HostTest
 		Assert.Equal(2, honks);
 	}
 
-	// Issue 8, job 2
 	[Fact]
 	public void Crash_OnCrashLayerOnly_Blinks_AndTheBodyTakesTheCarOffOutOfView()
 	{
@@ -355,7 +348,6 @@ public class TrafficTests : HostTest
 		Assert.False(car.gameObject.activeSelf);
 	}
 
-	// Issue 8, job 3
 	[Fact]
 	public void WheelMeshes_FollowTheColliders_OnlyWhileRecordingVisibleAndInitialized()
 	{
@@ -417,7 +409,6 @@ public class TrafficTests : HostTest
 		}
 	}
 
-	// Issue 8, job 4
 	[Fact]
 	public void Rewind_PlaysTheLastPosesBackNewestFirst_WithTheCarsPaused()
 	{
