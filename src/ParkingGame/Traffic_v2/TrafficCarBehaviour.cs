@@ -37,7 +37,7 @@ namespace ParkingGame.Traffic_v2
 
         private float _currentLookAheadDistance = 0f;
         private Vector3 _pathPosition;
-        private float _dostanceFromPath;
+        private float _distanceFromPath;
         private float _pathPositionDelta;
 
         private float _lastHornTime;
@@ -85,7 +85,7 @@ namespace ParkingGame.Traffic_v2
         /// Step of the curve parameter used when sampling segments; 0.05 gives 20 samples per
         /// segment.
         /// </summary>
-        private float _calculationSteep = 0.05f;
+        private float _calculationStep = 0.05f;
 
         private int _framesPerRaycast = 3;
         private float _sphereSize = 1.5f;
@@ -342,7 +342,7 @@ namespace ParkingGame.Traffic_v2
         private void CalculatePositionOnPath()
         {
             _pathPosition = route[0].cachedGlobalPosition;
-            _dostanceFromPath = Vector3.Distance(CarPosition, _pathPosition);
+            _distanceFromPath = Vector3.Distance(CarPosition, _pathPosition);
 
             // The search continues from the last parameter, so on the first segment the car can't
             // move backward along the path.
@@ -355,7 +355,7 @@ namespace ParkingGame.Traffic_v2
                     {
                         startCheckValue = i;
                     }
-                    for (float value = startCheckValue; value <= i + 1f; value += _calculationSteep)
+                    for (float value = startCheckValue; value <= i + 1f; value += _calculationStep)
                     {
                         Vector3 tmpPoint = Vector3.zero;
                         switch (route[i + 1].transitionType)
@@ -376,9 +376,9 @@ namespace ParkingGame.Traffic_v2
                                 break;
                         }
                         float dist = Vector3.Distance(CarPosition, tmpPoint);
-                        if (dist < _dostanceFromPath)
+                        if (dist < _distanceFromPath)
                         {
-                            _dostanceFromPath = dist;
+                            _distanceFromPath = dist;
                             _pathPosition = tmpPoint;
                             _pathPositionDelta = value;
                             if (value > 1f)
@@ -393,7 +393,7 @@ namespace ParkingGame.Traffic_v2
             }
             // Near the end of the first segment (≥ 0.95) the passed point is dropped and the
             // crossroad is released. At least 3 points are needed so that two segments remain.
-            if (_pathPositionDelta >= 1f - _calculationSteep && route.Count >= 3)
+            if (_pathPositionDelta >= 1f - _calculationStep && route.Count >= 3)
             {
                 if (route[1].newGroup)
                 {
@@ -543,20 +543,20 @@ namespace ParkingGame.Traffic_v2
                                                         route[index + 1].cachedGlobalPosition + route[index + 1].curvePoint1,
                                                         index == 0 ? _pathPositionDelta : 0);
                         }
-                        for (float delta = index == 0 ? _pathPositionDelta : 0; delta < 1f; delta += _calculationSteep)
+                        for (float delta = index == 0 ? _pathPositionDelta : 0; delta < 1f; delta += _calculationStep)
                         {
                             if (route[index + 1].transitionType == TransitionType.CurveBezier2)
                             {
                                 tmp2 = TrafficUtils.Bezier2(route[index].cachedGlobalPosition,
                                                                     route[index + 1].cachedGlobalPosition,
-                                                                    route[index + 1].curvePoint1, delta + _calculationSteep);
+                                                                    route[index + 1].curvePoint1, delta + _calculationStep);
                             }
                             else
                             {
                                 tmp2 = TrafficUtils.Bezier3(route[index].cachedGlobalPosition,
                                                                     route[index + 1].cachedGlobalPosition,
                                                                     route[index].cachedGlobalPosition + route[index + 1].curvePoint2,
-                                                                    route[index + 1].cachedGlobalPosition + route[index + 1].curvePoint1, delta + _calculationSteep);
+                                                                    route[index + 1].cachedGlobalPosition + route[index + 1].curvePoint1, delta + _calculationStep);
                             }
 
                             distanceBetweenPoints = Vector3.Distance(tmp1, tmp2);
@@ -580,12 +580,12 @@ namespace ParkingGame.Traffic_v2
             }
 
             // обновление текущей точки отстаски
-            var rot90 = _pathPosition - CarPosition;
+            var pathOffset = _pathPosition - CarPosition;
             // When the car has drifted more than 0.5 m from the path, the look-ahead is pushed by
             // the offset to pull it back. This is done only at longer look-ahead distances.
-            if (rot90.magnitude > 0.5f && _currentLookAheadDistance > (maxLookPathDistance - frontStopOffset) / 2f)
+            if (pathOffset.magnitude > 0.5f && _currentLookAheadDistance > (maxLookPathDistance - frontStopOffset) / 2f)
             {
-                LookAheadPosition += pathCorrection * rot90;
+                LookAheadPosition += pathCorrection * pathOffset;
             }
         }
 
@@ -638,20 +638,20 @@ namespace ParkingGame.Traffic_v2
                                                     index == 0 ? _pathPositionDelta : 0);
                     }
 
-                    for (float delta = index == 0 ? _pathPositionDelta : 0; delta < 1f; delta += _calculationSteep)
+                    for (float delta = index == 0 ? _pathPositionDelta : 0; delta < 1f; delta += _calculationStep)
                     {
                         if (route[index + 1].transitionType == TransitionType.CurveBezier2)
                         {
                             tmp2 = TrafficUtils.Bezier2(route[index].cachedGlobalPosition,
                                                                 route[index + 1].cachedGlobalPosition,
-                                                                route[index + 1].curvePoint1, delta + _calculationSteep);
+                                                                route[index + 1].curvePoint1, delta + _calculationStep);
                         }
                         else
                         {
                             tmp2 = TrafficUtils.Bezier3(route[index].cachedGlobalPosition,
                                                                 route[index + 1].cachedGlobalPosition,
                                                                 route[index].cachedGlobalPosition + route[index + 1].curvePoint2,
-                                                                route[index + 1].cachedGlobalPosition + route[index + 1].curvePoint1, delta + _calculationSteep);
+                                                                route[index + 1].cachedGlobalPosition + route[index + 1].curvePoint1, delta + _calculationStep);
                         }
 
                         distanceBetweenPoints = Vector3.Distance(tmp1, tmp2);
