@@ -16,7 +16,7 @@ public class DisableOnAspect : MonoBehaviour {
 
 	private AdIconScreenVariant asp {
 		get {
-			float value = (float)Screen.width / (float)Screen.height;
+			float value = (float)Screen.width / Screen.height;
 
 			// Ratios at or above this count as 16x9, everything else as 4x3; 1920x1080 gives 1.78
 			// (16x9), 1024x768 gives 1.33 (4x3).

@@ -257,7 +257,7 @@ namespace Garage
 			var meshFilters = GetComponentsInChildren<MeshFilter>();
 			foreach(var meshFilter in meshFilters)
 			{
-				var currentWidth = (Mathf.Max(new float[] {meshFilter.sharedMesh.bounds.extents.x, meshFilter.sharedMesh.bounds.extents.y, meshFilter.sharedMesh.bounds.extents.z}));
+				var currentWidth = Mathf.Max(meshFilter.sharedMesh.bounds.extents.x, meshFilter.sharedMesh.bounds.extents.y, meshFilter.sharedMesh.bounds.extents.z);
 				if(currentWidth>maxWidth)
 				{
 					maxWidth = currentWidth;

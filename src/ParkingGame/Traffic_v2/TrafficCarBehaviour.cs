@@ -491,8 +491,7 @@ namespace ParkingGame.Traffic_v2
                                 _roadEndPos = route[route.Count - 1].cachedGlobalPosition;
                                 if (RouteWrapper.HasNextGroup())
                                 {
-                                    var groups = RouteWrapper.GetNextGroups();
-                                    GetCrossRoadDirection(groups);
+                                    GetCrossRoadDirection(RouteWrapper.GetNextGroups());
                                     route.Add(RouteWrapper.GetNextPoint());
                                 }
                             }
@@ -750,8 +749,7 @@ namespace ParkingGame.Traffic_v2
             // Only the first two colliders steer, and only on cars with at least four wheels.
             if (wheelColliders.Count >= 4)
             {
-                float wheelSteerAngle = CurrentSteeringAngle;
-                wheelColliders[1].steerAngle = wheelColliders[0].steerAngle = wheelSteerAngle;
+                wheelColliders[1].steerAngle = wheelColliders[0].steerAngle = CurrentSteeringAngle;
             }
         }
 
