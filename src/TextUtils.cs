@@ -1,4 +1,3 @@
-using System.Text;
 using UnityEngine;
 using System.Xml.Serialization;
 
